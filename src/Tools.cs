@@ -88,9 +88,12 @@ namespace GARVODEX.SECURITY
       public static byte[] Plus(byte[] d1, byte[] d2)
       {
          byte[] ret = new byte[d1.Length];
+         int carry = 0;
          for (int i = 0; i < d1.Length; i++)
          {
-            ret[i] = (byte)(d1[i] | d2[i]);
+            carry += d1[i] + d2[i];
+            ret[i] = (byte)carry;
+            carry >>= 8;
          }
          return ret;
       }
