@@ -136,17 +136,15 @@ namespace GARVODEX.SECURITY
       {
          UInt64 Max32 = 0x80000000;
          UInt32 bNum = 64 / 8; //хранение переноса 64-битной переменной
-         UInt32 i, jj;
+         UInt32 jj;
          UInt32 Carry; //перенос
-         UInt32 L = Tools.ToUInt32(Left, 0);
-         UInt32 R = Tools.ToUInt32(Rigt, 0);
+         UInt32 L, R;
          Carry = jj = 0;
          while (jj < bNum)
          {
             L = Tools.ToUInt32(Left, Convert.ToInt32(jj * 4));
             R = Tools.ToUInt32(Rigt, Convert.ToInt32(jj * 4));
-            i = L;
-            L = i + Carry;
+            L += Carry;
             //Addition with the overflow(Carry)
             if (L == 0)
             {
@@ -385,12 +383,12 @@ namespace GARVODEX.SECURITY
       /// <param name="n">n</param>
       private static void whash_(ref TGH gm, byte[] b, UInt32 n)
       {
-         UInt32 nn = 0;
+         UInt32 nn;
          UInt32 kk = 0; //индекс в b
          gm.n_hash += n;
-         while (((n + gm.i_hash) >= 32))
+         while (n + gm.i_hash >= 32)
          {
-            nn = ((32) - (gm.i_hash));
+            nn = 32 - gm.i_hash;
             Array.Copy(b, kk, gm.mm_hash, gm.i_hash, nn);
             kk = kk + nn;
             n = n - nn;
@@ -415,7 +413,7 @@ namespace GARVODEX.SECURITY
          int i;
          if (gm.i_hash < 32)
          {
-            for (i = 0; i < ((32) - (gm.i_hash)); i++)
+            for (i = 0; i < 32 - gm.i_hash; i++)
             {
                gm.mm_hash[gm.i_hash + i] = 0;
             }
@@ -451,11 +449,7 @@ namespace GARVODEX.SECURITY
       /// <param name="Hash">Хеш данных</param>
       private static Int32 mh0(byte[] Data, UInt32 nLength, byte[] Hash)
       {
-         TGH gm;
-         gm = default(TGH);
-         gm.hh_hash = null;
-         gm.mm_hash = null;
-         gm.sig_hash = null;
+         TGH gm = default(TGH);
          ohash_(ref gm);
          whash_(ref gm, Data, nLength);
          chash_(ref gm, Hash);
@@ -469,11 +463,7 @@ namespace GARVODEX.SECURITY
       /// <param name="Hash">Hash</param>
       private static Int32 fh0(string pathFile, byte[] Hash)
       {
-         TGH gm;
-         gm = default(TGH);
-         gm.hh_hash = null;
-         gm.mm_hash = null;
-         gm.sig_hash = null;
+         TGH gm = default(TGH);
          ohash_(ref gm);
          int sizeIo = 16384; // 16 KiB
          byte[] arr = new byte[sizeIo];

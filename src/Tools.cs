@@ -25,13 +25,11 @@ namespace GARVODEX.SECURITY
       /// <returns></returns>
       public static byte[] ToBytes(UInt32 N, int len)
       {
-         int ix = len;
-         byte[] res = new byte[ix];
-         UInt32 a = N;
-         for (int i = 0; i < ix; i++)
+         byte[] res = new byte[len];
+         for (int i = 0; i < len; i++)
          {
-            res[i] = (byte)a;
-            a >>= 8;
+            res[i] = (byte)N;
+            N >>= 8;
          }
          return res;
       }
@@ -56,7 +54,7 @@ namespace GARVODEX.SECURITY
       /// <returns></returns>
       public static UInt32 ToInt(byte[] data)
       {
-         UInt32 ret = (UInt32)0;
+         UInt32 ret = 0;
          for (int i = 0; i < 4; i++)
          {
             ret |= data[data.Length - (i + 1)];
