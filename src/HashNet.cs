@@ -131,10 +131,10 @@ namespace GARVODEX.SECURITY
       /// Операция "+" по модулю 2^512
       /// </summary>
       /// <param name="Left">Первый 512 битный элемент</param>
-      /// <param name="Rigt">Второй 512 битный элемент</param>
-      private static void add_l(byte[] Left, byte[] Rigt)
+      /// <param name="Right">Второй 512 битный элемент</param>
+      private static void add_l(byte[] Left, byte[] Right)
       {
-         UInt64 Max32 = 0x80000000;
+         UInt64 TopBit32 = 0x80000000;
          UInt32 bNum = 64 / 8; //хранение переноса 64-битной переменной
          UInt32 jj;
          UInt32 Carry; //перенос
@@ -143,7 +143,7 @@ namespace GARVODEX.SECURITY
          while (jj < bNum)
          {
             L = Tools.ToUInt32(Left, Convert.ToInt32(jj * 4));
-            R = Tools.ToUInt32(Rigt, Convert.ToInt32(jj * 4));
+            R = Tools.ToUInt32(Right, Convert.ToInt32(jj * 4));
             L += Carry;
             //Addition with the overflow(Carry)
             if (L == 0)
@@ -153,7 +153,7 @@ namespace GARVODEX.SECURITY
             else
             {
                if (((L | R)
-                    & Max32)
+                    & TopBit32)
                    == 0)
                {
                   Carry = 0;
@@ -162,7 +162,7 @@ namespace GARVODEX.SECURITY
                else
                {
                   if ((L & R
-                         & Max32)
+                         & TopBit32)
                        > 0)
                   {
                      Carry = 1;
@@ -171,7 +171,7 @@ namespace GARVODEX.SECURITY
                   else
                   {
                      L += R;
-                     Carry = (UInt32)(((L & Max32) > 0) ? 0 : 1); //внешний перенос
+                     Carry = (UInt32)(((L & TopBit32) > 0) ? 0 : 1); //внешний перенос
                   }
                }
             }
@@ -447,7 +447,7 @@ namespace GARVODEX.SECURITY
       /// <param name="Data">Данные для хеширования</param>
       /// <param name="nLength">Количество байт данных</param>
       /// <param name="Hash">Хеш данных</param>
-      private static Int32 mh0(byte[] Data, UInt32 nLength, byte[] Hash)
+      private static Int32 hash_data(byte[] Data, UInt32 nLength, byte[] Hash)
       {
          TGH gm = default(TGH);
          ohash_(ref gm);
@@ -457,11 +457,11 @@ namespace GARVODEX.SECURITY
       }
 
       /// <summary>
-      /// fh0
+      /// Хеширование файла
       /// </summary>
       /// <param name="pathFile">pathFile</param>
       /// <param name="Hash">Hash</param>
-      private static Int32 fh0(string pathFile, byte[] Hash)
+      private static Int32 hash_file(string pathFile, byte[] Hash)
       {
          TGH gm = default(TGH);
          ohash_(ref gm);
@@ -488,7 +488,7 @@ namespace GARVODEX.SECURITY
       /// <param name="hashstart">Хэш</param>
       public static byte[] Calculate(byte[] data, Int32 length, byte[] hashstart)
       {
-         if (mh0(data, (UInt32)length, hashstart) == 0)
+         if (hash_data(data, (UInt32)length, hashstart) == 0)
          {
             return hashstart;
          }
@@ -510,7 +510,7 @@ namespace GARVODEX.SECURITY
             throw new ApplicationException("Ошибка расчёта Хеш-функции: Не найден файл:" + filePath);
          }
          byte[] hashstart = new byte[32];
-         if (fh0(filePath, hashstart) == 0)
+         if (hash_file(filePath, hashstart) == 0)
          {
             return hashstart;
          }
